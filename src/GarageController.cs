@@ -63,7 +63,7 @@ public class GarageController : MonoBehaviour
 
     ArmorSlider.value = garageCar.ArmorRatio;
     DamageSlider.value = garageCar.DamageRatio;
-    PowerSlider.value = garageCar.PowerRatio;
+    PowerSlider.value = garageCar.GetPowerRatio();
 
     CarNameText.text = garageCar.Name;
 

@@ -113,7 +113,7 @@ public class SphereMove : MonoBehaviour
         else
         {
             status += "ThrottleUp ";
-            if ((ControlWheel.rpm * inverse >= 0))
+            if ((ControlWheel.rpm * inverse > 0))
             {
                 status += "ForwardThrottleOFF ";
                 Engine.setThrottle(0);
