@@ -182,7 +182,8 @@ namespace UnityEngine
             return Normalize(new Quaternion(a.x + (sign * b.x - a.x) * t, a.y + (sign * b.y - a.y) * t, a.z + (sign * b.z - a.z) * t, a.w + (sign * b.w - a.w) * t));
         }
 
-        // A negative maxDegreesDelta turns away from target.
+        // The shorter way, and at half a turn the way the target is given; a negative
+        // maxDegreesDelta turns away from target.
         public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
         {
             float angle = Angle(from, to);
@@ -191,7 +192,7 @@ namespace UnityEngine
                 return to;
             }
             float t = Math.Min(1f, maxDegreesDelta / angle);
-            float sign = Dot(from, to) < 0 ? -1f : 1f;
+            float sign = Dot(from, to) < -1e-5f ? -1f : 1f;
             double theta = Math.Acos(Math.Min(Math.Abs(Dot(from, to)), 1f));
             float a = (float)(Math.Sin((1 - t) * theta) / Math.Sin(theta));
             float b = sign * (float)(Math.Sin(t * theta) / Math.Sin(theta));
