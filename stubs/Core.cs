@@ -197,10 +197,6 @@ namespace UnityEngine
 
         public Transform transform { get; private set; }
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -439,7 +435,6 @@ namespace UnityEngine
 
     public static class Time
     {
-        public static float time;
         public static float deltaTime;
         public static float unscaledDeltaTime;
         public static float timeScale = 1f;
@@ -584,7 +579,6 @@ namespace UnityEngine
             Time.unscaledDeltaTime = Time.fixedDeltaTime;
             Time.deltaTime = Time.fixedDeltaTime * Time.timeScale;
             Now += Time.deltaTime;
-            Time.time = (float)Now;
 
             List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
             foreach (GameObject go in Objects)

@@ -21,12 +21,10 @@ namespace UnitySampleAssets.CrossPlatformInput
             private float _value;
 
             public string name { get; private set; }
-            public bool matchWithInputManager { get; private set; }
 
             public VirtualAxis(string name, bool matchWithInputManager)
             {
                 this.name = name;
-                this.matchWithInputManager = matchWithInputManager;
                 _virtualAxes[name] = this;
             }
 

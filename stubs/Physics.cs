@@ -67,7 +67,6 @@ namespace UnityEngine
     {
         public Collider collider;
         public float distance;
-        public Vector3 point;
     }
 
     public struct LayerMask
@@ -122,7 +121,6 @@ namespace UnityEngine
                 {
                     hitInfo.collider = collider;
                     hitInfo.distance = hitDistance;
-                    hitInfo.point = origin + dir * hitDistance;
                 }
             }
             return hitInfo.collider != null;
