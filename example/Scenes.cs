@@ -290,6 +290,7 @@ public static class Scenes
         {
             bone.gameObject.AddComponent<Rigidbody>();
         }
+        ragdoll.SetActive(false);
         RagdollController ragdollController = citizen.AddComponent<RagdollController>();
         ragdollController.RagdollModel = EngineLoop.Asset(ragdoll);
         ragdollController.AnimatedModel = model;

@@ -461,7 +461,8 @@ public class CarAi : MonoBehaviour
                 _targetTransform = target.transform;
                 _targetHealth = health;
                 SetParam(PlayerIsNearParam, true);
-                TargetNearChecker();
+                if (!IsInvoking("TargetNearChecker"))
+                    TargetNearChecker();
                 return;
             }
         }

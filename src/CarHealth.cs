@@ -23,7 +23,7 @@ public class CarHealth : MonoBehaviour
     void Start()
     {
         _gameController = FindObjectOfType<GameController>();
-        _currentHp = 100;
+        _currentHp = MaxHp;
         _engine = GetComponentInChildren<EngineController>();
         _carAi = GetComponentInChildren<CarAi>();
         if(InfoLabel == null)
@@ -119,7 +119,7 @@ public class CarHealth : MonoBehaviour
     {
         Log("Heal for " + healAmount);
         _currentHp += healAmount;
-        _currentHp = Mathf.Clamp(_currentHp, 0f, 100f);
+        _currentHp = Mathf.Clamp(_currentHp, 0f, MaxHp);
 
         InvokeInfoListener();
 
@@ -132,11 +132,12 @@ public class CarHealth : MonoBehaviour
     public void ApplyDamage(float damage)
     {
         Log("Got damage = " + damage);
+        var wasBroken = _currentHp < 1f;
 
         _currentHp -= damage;
         _currentHp = Mathf.Max(_currentHp, 0f);
 
-        if (_currentHp < 1f)
+        if (_currentHp < 1f && !wasBroken)
         {
             BreakTheCar();
         }

@@ -208,7 +208,7 @@ public class GameController : MonoBehaviour
 
 	    UiGame.SetProgress(GetStarsCount()/3f);
 
-        if (_playerHealth.CurrentHp == 0)
+        if (_playerHealth.CurrentHp == 0 && !IsInvoking("LooseRound"))
 	    {
 	        Invoke("LooseRound", 1f);
 	    }

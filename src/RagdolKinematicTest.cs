@@ -90,13 +90,13 @@ public class RagdolKinematicTest : MonoBehaviour
                 bodyPart.storedRotation = bodyPart.transform.rotation;
               bodyPart.storedPosition = bodyPart.transform.position;
             }
+            _animator.enabled  = true;
             _animator.SetFloat("BackFrontDirection", _animator.GetBoneTransform(HumanBodyBones.Hips).forward.y);
             _animator.SetBool("run", true);
            _animator.SetBool("Ragdolled", false);
 
 
 
-            _animator.enabled  = true;
 
             _correctAnim = true;
 

@@ -70,7 +70,7 @@ public class RagdollController : MonoBehaviour
 
             realModel.transform.parent = AnimatedModel.transform.parent;
 
-            RagdollModel.SetActive(true);
+            realModel.SetActive(true);
             AnimatedModel.SetActive(false);
 
 

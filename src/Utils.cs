@@ -32,7 +32,7 @@ public static class Utils
     public static void CopyTransforms(Transform from, GameObject to)
     {
         Transform[] sourceParts = from.GetComponentsInChildren<Transform>();
-        foreach (Transform part in to.GetComponentsInChildren<Transform>())
+        foreach (Transform part in to.GetComponentsInChildren<Transform>(true))
         {
             foreach (Transform sourcePart in sourceParts)
             {

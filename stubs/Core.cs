@@ -70,7 +70,7 @@ namespace UnityEngine
             {
                 if (go.activeInHierarchy)
                 {
-                    go.Collect(found, false);
+                    go.Collect(found, false, false);
                 }
             }
             return found.ToArray();
@@ -156,6 +156,11 @@ namespace UnityEngine
         public void Invoke(string methodName, float time)
         {
             EngineLoop.Invokes.Add(new EngineLoop.Invocation { Target = this, Method = methodName, Time = EngineLoop.Now + time });
+        }
+
+        public bool IsInvoking(string methodName)
+        {
+            return EngineLoop.Invokes.Exists(delegate (EngineLoop.Invocation invocation) { return invocation.Target == this && invocation.Method == methodName; });
         }
 
         internal override void Refresh()
@@ -279,16 +284,21 @@ namespace UnityEngine
 
         public T[] GetComponentsInChildren<T>() where T : Component
         {
+            return GetComponentsInChildren<T>(false);
+        }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component
+        {
             List<T> found = new List<T>();
-            if (activeInHierarchy)
+            if (includeInactive || activeInHierarchy)
             {
-                Collect(found, true);
+                Collect(found, true, includeInactive);
             }
             return found.ToArray();
         }
 
-        // Only active objects, depth first, as the engine's own searches.
-        internal void Collect<T>(List<T> found, bool withChildren) where T : Object
+        // Only active objects unless asked, depth first, as the engine's own searches.
+        internal void Collect<T>(List<T> found, bool withChildren, bool includeInactive) where T : Object
         {
             foreach (Component component in _components)
             {
@@ -303,9 +313,9 @@ namespace UnityEngine
             }
             foreach (Transform child in transform._children)
             {
-                if (child.gameObject._active)
+                if (includeInactive || child.gameObject._active)
                 {
-                    child.gameObject.Collect(found, true);
+                    child.gameObject.Collect(found, true, includeInactive);
                 }
             }
         }
@@ -583,7 +593,7 @@ namespace UnityEngine
             List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
             foreach (GameObject go in Objects)
             {
-                go.Collect(behaviours, false);
+                go.Collect(behaviours, false, false);
             }
             foreach (MonoBehaviour behaviour in behaviours)
             {

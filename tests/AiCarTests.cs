@@ -58,6 +58,10 @@ public class AiCarTests
         rival.GetComponent<AiTarget>().Priority = 0;
         Sense(ais[0], rival);
         Assert.Equal(rival.transform.position, ais[0].NavMeshAgent.destination);
+        // One near check a second, though the target changed.
+        rival.transform.position = ais[0].transform.position;
+        Play.Seconds(1);
+        Assert.Equal(1, ais[0].GetComponent<Animator>().GetInteger("TargetIsClose"));
 
         rival.GetComponent<CarHealth>().ApplyDamage(85);
         Sense(ais[1], player);

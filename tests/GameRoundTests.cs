@@ -103,10 +103,15 @@ public class GameRoundTests
         GameController game = Play.Find<GameController>();
         Play.Seconds(1.2f);
 
-        foreach (CarAi enemy in Object.FindObjectsOfType<CarAi>())
-        {
-            enemy.transform.root.GetComponent<CarHealth>().ApplyDamage(100);
-        }
+        CarAi[] enemies = Object.FindObjectsOfType<CarAi>();
+        CarHealth first = enemies[0].transform.root.GetComponent<CarHealth>();
+        first.ApplyDamage(100);
+        // A wreck that is hit again does not count twice.
+        first.ApplyDamage(100);
+        Play.Seconds(1.1f);
+        Assert.False(game.UiGame.CompletePanel.activeSelf);
+
+        enemies[1].transform.root.GetComponent<CarHealth>().ApplyDamage(100);
         Play.Seconds(0.9f);
         Assert.False(game.UiGame.CompletePanel.activeSelf);
         Play.Seconds(0.2f);
