@@ -183,10 +183,10 @@ public class CarAi : MonoBehaviour
             absVelo = 2f;
         
         var wideness = absVelo*factor*2;
-        var sensorAngle = 57.29578f*Mathf.Atan(1.5f/absVelo);
+        var sensorAngle = Mathf.Rad2Deg*Mathf.Atan(1.5f/absVelo);
         var sensorLength = absVelo/Mathf.Cos(Mathf.Deg2Rad*sensorAngle) * factor;
 
-        var sensorAngleDiag = 57.29578f*Mathf.Atan(3.0f/absVelo);
+        var sensorAngleDiag = Mathf.Rad2Deg*Mathf.Atan(3.0f/absVelo);
         var sensorLengthDiag = absVelo/Mathf.Cos(Mathf.Deg2Rad*sensorAngleDiag) * factor;
 
         if (IsDebug)
@@ -329,7 +329,7 @@ public class CarAi : MonoBehaviour
         // avoid u-turning
         if (transform.InverseTransformDirection(NavMeshAgent.desiredVelocity).normalized.z < -0.9f)
         {
-            forwInput = Mathf.Sign(forwInput) * 1f;
+            forwInput = Mathf.Sign(forwInput);
         }
 
         if (Mathf.Abs(forwInput) > 0.01f)
@@ -397,7 +397,7 @@ public class CarAi : MonoBehaviour
             _successfulStackChecks = 0;
 
             var input = RouteByNavigator();
-            _stackSteer = input.Steer != null ? Mathf.Sign((float) input.Steer)*1 : 1;
+            _stackSteer = input.Steer != null ? Mathf.Sign(input.Steer.Value) : 1;
         }
         else
         {

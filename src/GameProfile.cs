@@ -21,7 +21,7 @@ public class GameProfile  : MonoBehaviour
 	    {
 	        var key = "BoughtCars";
 
-	        List<object> defBuyCars = new List<object> {(bool) true}; 
+	        List<object> defBuyCars = new List<object> {true}; 
 
 	        return BaseProfile.ResolveValue(key, defBuyCars) as List<object>;
 	    }

@@ -63,10 +63,10 @@ public class SphereMove : MonoBehaviour
 
         string status = "Status: ";
 
-        if ((BreakDown))
+        if (BreakDown)
         {
             status += "BrakesDown ";
-            if ((ControlWheel.rpm * inverse <= 0))
+            if (ControlWheel.rpm * inverse <= 0)
             {
                 status += "ReverseThrottleON ";
                 Engine.setReverse(true);
@@ -81,7 +81,7 @@ public class SphereMove : MonoBehaviour
         else
         {
             status += "BrakesUp ";
-            if ((ControlWheel.rpm * inverse <= 0))
+            if (ControlWheel.rpm * inverse <= 0)
             {
                 status += "ReverseThrottleOFF ";
                 Engine.setThrottle(0);
@@ -98,7 +98,7 @@ public class SphereMove : MonoBehaviour
         if (ThrottleDown)
         {
             status += "ThrottleDown ";
-            if ((ControlWheel.rpm * inverse >= 0))
+            if (ControlWheel.rpm * inverse >= 0)
             {
                 status += "ForwardThrottleON ";
                 Engine.setReverse(false);
@@ -113,7 +113,7 @@ public class SphereMove : MonoBehaviour
         else
         {
             status += "ThrottleUp ";
-            if ((ControlWheel.rpm * inverse > 0))
+            if (ControlWheel.rpm * inverse > 0)
             {
                 status += "ForwardThrottleOFF ";
                 Engine.setThrottle(0);
