@@ -50,10 +50,10 @@ public class CarAi : MonoBehaviour
         _stateController = GetComponent<Animator>();
         _carHealth = Utils.ParentWithRigid(transform).GetComponent<CarHealth>();
         Invoke("StackChecker", _stackCheckTime);
-        _currWaypointIndex = GetNearesWaypoint();
+        _currWaypointIndex = GetNearestWaypoint();
     }
 
-    private int GetNearesWaypoint()
+    private int GetNearestWaypoint()
     {
         if (Waypoints == null || Waypoints.Count == 0 || Waypoints[0] == null)
             return 0;

@@ -57,13 +57,13 @@ public class Damager : MonoBehaviour
 
         float damage = 0;
 
-        Vector3 relRod = (transform.position - otherRigidbody.position).normalized;
-        float damages = Mathf.Abs(Vector3.Dot(relRod, (myVelocity - otherVelocity)));
+        Vector3 relDirection = (transform.position - otherRigidbody.position).normalized;
+        float relSpeed = Mathf.Abs(Vector3.Dot(relDirection, (myVelocity - otherVelocity)));
 
 
-        if (damages > 2)
+        if (relSpeed > 2)
         {
-            damage = Mathf.Pow(damages, 2)*myMass/(otherMass + myMass)*DamageFactor;
+            damage = Mathf.Pow(relSpeed, 2)*myMass/(otherMass + myMass)*DamageFactor;
 
             Log("damage = " + damage);
             

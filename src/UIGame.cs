@@ -38,7 +38,7 @@ public class UIGame : MonoBehaviour
     public void Complete(bool win, int stars)
     {
         CompletePanel.SetActive(true);
-        WinnerStars.SetStarts(win ? stars : 0);
+        WinnerStars.SetStars(win ? stars : 0);
         Time.timeScale = 0;
     }
 }

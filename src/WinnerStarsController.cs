@@ -14,7 +14,7 @@ public class WinnerStarsController : MonoBehaviour {
   /// <summary>
   /// Turns on the first starsCount stars; counts above Stars.Length are ignored.
   /// </summary>
-  public void SetStarts(int starsCount)
+  public void SetStars(int starsCount)
   {
     foreach (GameObject star in Stars)
     {
