@@ -266,13 +266,7 @@ namespace UnityEngine
         public T[] GetComponents<T>() where T : Component
         {
             List<T> found = new List<T>();
-            foreach (Component component in _components)
-            {
-                if (component is T)
-                {
-                    found.Add(component as T);
-                }
-            }
+            Collect(found, false, false);
             return found.ToArray();
         }
 
